@@ -1,0 +1,29 @@
+using DG.Tweening;
+using UnityEngine;
+
+// implement this on UI which needs to be disabled when ingame UI buttons are turned off / on
+public class UI_IngameButtonElement : MonoBehaviour
+{
+	private CanvasGroup canvasGroup;
+
+	void Awake()
+	{
+		UI_IngameButtonElementsManager.I.RegisterNewElement(this);
+		canvasGroup = GetComponent<CanvasGroup>();
+		canvasGroup.alpha = 0;
+	}
+
+	void OnDestroy()
+	{
+		UI_IngameButtonElementsManager.I.UnregisterElement(this);
+	}
+
+	/// <summary>
+	/// Fades the canvas group fully in or out over half a second. It does not change
+	/// interactability.
+	/// </summary>
+	public void Toggle(bool enalbe)
+	{
+		canvasGroup.DOFade(enalbe ? 1 : 0, 0.5f);
+	}
+}
