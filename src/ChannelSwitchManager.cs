@@ -9,6 +9,8 @@ public class ChannelSwitchManager : IResetable
     public System.Action<float> onSwitchingStateUpdated;
     public System.Action<float> onSwitchingEnded;
 
+    public static class SiwtchState { public const float ON = 1; }
+
     private bool _isSwitching;
 
     private float _currentSwitchState = 1;

@@ -202,11 +202,11 @@ public class ConnectDots : MonoBehaviour
 			if (addedExtraFingerPoint)
 			{
 				// On release, more than two points means at least two landmarks plus the tip; the
-				// tip is dropped and the line rewinds, otherwise everything resets.
+				// tip is dropped and the line rewinds without a win, otherwise everything resets.
 				if (points.Count > 2)
 				{
 					points.Pop();
-					StartFallback();
+					StartCoroutine(Rewind());
 				}
 				else
 				{

@@ -132,7 +132,7 @@ public class FullScreenChannelSwiping : MonoBehaviour {
 
 				Button btn = element.gameObject.GetComponentInChildren<Button> ();
 				if (btn != null) {
-					if (btn.interactable) { // BUTTON FOUND - IS IT INTERACTABLE?
+					if (!btn.interactable) { // BUTTON FOUND - IS IT INTERACTABLE?
 						continue;
 					}
 

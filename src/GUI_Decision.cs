@@ -25,6 +25,7 @@ public class GUI_Decision : MonoBehaviour, IClickable {
             decisionButton.transform.SetParent(transform, false);
             GUI_Decision_Button buttonHolder = decisionButton.GetComponent<GUI_Decision_Button>();
             buttonHolder.SetText(tl);
+            buttonHolder.AddCallbackForBeingClicked(() => Click_Decision(decisionButton));
             allButtons.Add(buttonHolder);
             if (time > 0) {
                 decisionButton.GetComponent<GUI_Decision_Button_Timer>().StartFilling(time);
@@ -35,7 +36,7 @@ public class GUI_Decision : MonoBehaviour, IClickable {
 
     /// <summary>
     /// Adds frame time up to the limit, then clicks index allButtons.Count, the "no selection"
-    /// value.
+    /// value, if the decision is still open.
     /// </summary>
     private IEnumerator DecisionTimerCo(float time) {
         float _t = 0;
@@ -44,7 +45,7 @@ public class GUI_Decision : MonoBehaviour, IClickable {
             _t += Time.deltaTime;
         }
         _t = time;
-        Click_Decision(allButtons.Count);
+        if (decisionAction != null) Click_Decision(allButtons.Count);
     }
 
     /// <summary>

@@ -237,8 +237,8 @@ public class Game_Ambients
 				int x = -1;
 				int y = -1;
 
-				int.TryParse(xyCoord[0], out x);
-				int.TryParse(xyCoord[1], out y);
+				if (!int.TryParse(xyCoord[0], out x)) x = -1;
+				if (!int.TryParse(xyCoord[1], out y)) y = -1;
 				if(x == -1 || y == -1)
 				{
 					LogResolveError("coordinates are wrong values: x: " + xyCoord[0] +  " y: " + xyCoord[1]);
@@ -250,6 +250,7 @@ public class Game_Ambients
 			{
 				coordinates.SetHannaLocation(tCommand);
 			}
+			return true;
 		}
 
 		return false;

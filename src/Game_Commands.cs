@@ -370,8 +370,8 @@ public class Game_Commands {
         if (commandBits.Count == 0) return Reactions.none;
 
         string nextLinking = commandBits.Dequeue();
-        // Terms linked with "and" reuse the same add or remove mode.
-        if (nextLinking.Equals(check_and)) return ResolveItemAnd(commandBits, addItem);
+        // Terms linked with "and" reuse the same add, remove or removeall mode.
+        if (nextLinking.Equals(check_and)) return ResolveItemAnd(commandBits, addItem, removeAll);
 
         LogResolveError("Cant read " + nextLinking + " for " + currentCheckedCommand);
         return Reactions.none;
@@ -462,6 +462,7 @@ public class Game_Commands {
         }
 
         runningEncryptedAreas.Add(loopID);
+        contentManager.StartEncryptionArea(loopID, difficuty, () => FinishedMinigame(loopID, null));
 
         return Reactions.none;
     }
@@ -480,6 +481,7 @@ public class Game_Commands {
     }
 
     private Reactions ResolveMinigame_Stop(List<string> commandBits, int loopID, bool wait) {
+        contentManager.EndEncryptionArea(loopID);
         // "wait" blocks only while this loop's area is still running. "end", or waiting after the
         // area has finished, continues at once.
         if (wait && runningEncryptedAreas.Contains(loopID))

@@ -86,7 +86,7 @@ public class HeartMonitor : MonoBehaviour, I_HeartMonitor
         }
 
         time += Time.deltaTime;
-        var progress = time / startHeartRateColor.transitionToDuration;
+        var progress = time / endHeartRateColor.transitionToDuration;
 
         // Lerp clamps progress to 0..1, so once the duration has passed the values hold at the
         // target mood.
@@ -98,7 +98,7 @@ public class HeartMonitor : MonoBehaviour, I_HeartMonitor
         {
             startHeartRateColor = endHeartRateColor;
             endHeartRateColor = heartRateColors.Dequeue();
-            time = endHeartRateColor == null ? startHeartRateColor.transitionToDuration : time - endHeartRateColor.transitionToDuration;
+            time = endHeartRateColor == null ? 0 : time - startHeartRateColor.transitionToDuration;
         }
     }
 

@@ -394,7 +394,7 @@ public class Savegame
                     }
                 }
 
-                if (notLoadedSaves.Count == 0 || notLoadedSaves[channel.Key].Count == 0)
+                if (!notLoadedSaves.ContainsKey(channel.Key) || notLoadedSaves[channel.Key].Count == 0)
                 {
                     Debug.Log("Same save came in");
                     OnSameSaveCameIn();

@@ -387,7 +387,7 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 		{
 			get
 			{
-				return new Gradient() { topColor = Color.white, leftColor = Color.white, bottomColor = Color.white };
+				return new Gradient() { topColor = Color.white, leftColor = Color.white, bottomColor = Color.white, delays = SharedDelay.NoDelay };
 			}
 		}
 	}

@@ -47,6 +47,7 @@ public class Story_TreeAnalyzer {
 
 	public LineHolder Analyze (Story_Holder story, string entryPoint = "", bool startWithEdge = false) {
 
+		ends = 0;
 		itemHolder = new Game_ItemHolder ();
 		commands = new Game_Commands (itemHolder, story, null, true);
 		this.story = story;
@@ -105,7 +106,7 @@ public class Story_TreeAnalyzer {
 			newNode.downtime = false;
 		}
 		
-		if (_r == Game_Commands.Reactions.breakLoop) { // DID
+		if (_r == Game_Commands.Reactions.breakLoop || _r == Game_Commands.Reactions.storyEnded) { // DID
 			ends++;
 			return null; // stop here in this case.
 		}
@@ -153,6 +154,7 @@ public class Story_TreeAnalyzer {
 			// analysing a following node.
 			if (edge == newEdge) { // infinite loop!
 				Debug.Log ("There is an infinite loop in the story at " + edge.edgeIdentifier);
+				itemHolder.LoadSnapshot (snapShot);
 				return newHolder;
 			} // endless loop.
 

@@ -8,9 +8,9 @@ public class UI_IngameButtonElement : MonoBehaviour
 
 	void Awake()
 	{
-		UI_IngameButtonElementsManager.I.RegisterNewElement(this);
 		canvasGroup = GetComponent<CanvasGroup>();
 		canvasGroup.alpha = 0;
+		UI_IngameButtonElementsManager.I.RegisterNewElement(this);
 	}
 
 	void OnDestroy()

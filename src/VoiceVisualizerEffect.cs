@@ -345,6 +345,7 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 		}
 
 		statusText.text = " ";
+		cgText.DOKill();
 
 		// Fades in over 0.2 s, starts the dots and text, then fades out over 0.5 s after a 4 s
 		// delay.

@@ -1,0 +1,114 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Plays channel_1 from a node: runs the node's command, shows the lines of the taken edge in the
+/// feed and asks for decisions. While the savegame still has nodes in its loading list, the loop
+/// replays them at once, without typing time and without saving them again.
+/// </summary>
+public class Game_Loop : MonoBehaviour, I_Game_Loop {
+    /// <summary>
+    /// Seconds of typing per character of a line.
+    /// </summary>
+    public const float TYPINGTIMEPERCHARACTER = 0.03f;
+
+    private Story_Holder channel;
+    private GUI_ContentManager contentManager;
+    private Game_Commands commands;
+    private Game_Ambients ambients;
+
+    /// <summary>
+    /// The chapter the player is in. Every finished downtime starts the next one.
+    /// </summary>
+    public int Session = 1;
+
+    public void Init(Story_Holder channel, GUI_ContentManager contentManager, Game_Commands commands, Game_Ambients ambients) {
+        this.channel = channel;
+        this.contentManager = contentManager;
+        this.commands = commands;
+        this.ambients = ambients;
+    }
+
+    public void StartLoop(string nodeIdentifier) {
+        StartCoroutine(Play(contentManager.StartLoopArea(), channel.GetNodeByIdentifier(nodeIdentifier)));
+    }
+
+    private IEnumerator Play(int loopID, Story_Node node) {
+        while (node != null) {
+            Game_Commands.Reactions reaction = commands.Resolve(node.command, node, loopID);
+            while (reaction == Game_Commands.Reactions.waitForMinigameSuccess) {
+                yield return null;
+                reaction = commands.Resolve(node.command, node, loopID);
+            }
+
+            switch (reaction) {
+                case Game_Commands.Reactions.storyEnded:
+                    contentManager.AddEndIndicator(loopID);
+                    contentManager.EndLoopArea(loopID);
+                    yield break;
+                case Game_Commands.Reactions.breakLoop:
+                    contentManager.EndLoopArea(loopID);
+                    yield break;
+                case Game_Commands.Reactions.paywall:
+                    PaywallManager.I.Show();
+                    yield break;
+                case Game_Commands.Reactions.switchToChannel_1:
+                case Game_Commands.Reactions.switchToChannel_2:
+                    ChannelSwiping.I.SwitchChannel(reaction == Game_Commands.Reactions.switchToChannel_1);
+                    break;
+                case Game_Commands.Reactions.downtime:
+                    contentManager.AddBusyText(loopID);
+                    // A wait saved before a restart only waits what is left of it. Replaying past a
+                    // downtime that has ended does not wait at all.
+                    Savegame.SavedWaitTimes savedWait = Savegame.I.GetAllWaitTimes().Find(w => w.channelIdentifier == channel.identifier && w.identifier == node.identifier);
+                    float waitTime = 0;
+                    if (savedWait != null) {
+                        waitTime = (float)(DateTime.Parse(savedWait.dateTimeString, null, System.Globalization.DateTimeStyles.RoundtripKind) - DateTime.Now).TotalSeconds;
+                    } else if (!Savegame.I.HasNodesInLoadingList()) {
+                        string[] bits = node.command.Split(' ');
+                        float.TryParse(bits[bits.Length - 1], out waitTime);
+                        Savegame.I.SaveWait(channel.identifier, node.identifier, DateTime.Now.AddSeconds(waitTime).ToString("o"));
+                    }
+                    if (waitTime > 0) yield return new WaitForSeconds(waitTime);
+                    Savegame.I.DeleteWait(channel.identifier, node.identifier);
+                    contentManager.AddConnectionResumedText(loopID);
+                    Session++;
+                    AppAnalytics.ReachedChapter(Session);
+                    break;
+            }
+
+            Story_Edge nextEdge;
+            List<Story_Edge> choices = Game_NodeInterpreter.Interpret(node, commands, ambients, loopID, out nextEdge);
+            if (choices.Count > 0) {
+                Text_Localized[] options = choices.ConvertAll(c => c.option.text).ToArray();
+                int chosen = Savegame.I.GetNextSave(channel.identifier, node.identifier);
+                if (chosen != -1) {
+                    contentManager.AddNewDecision(loopID, options, chosen);
+                } else {
+                    contentManager.AddNewDecision(loopID, options, index => chosen = index, false, node.decisionTime);
+                    while (chosen == -1) yield return null;
+                    Savegame.I.SaveNode(channel.identifier, node.identifier, chosen);
+                }
+                // The index after the last option means the time ran out, which takes the edge
+                // followed without a choice.
+                if (chosen < choices.Count) nextEdge = choices[chosen];
+            }
+            if (nextEdge == null) {
+                contentManager.EndLoopArea(loopID);
+                yield break;
+            }
+
+            foreach (Story_Line line in nextEdge.content) {
+                bool replaying = Savegame.I.HasNodesInLoadingList();
+                float typingTime = replaying ? 0 : line.text.GetText().Length * TYPINGTIMEPERCHARACTER;
+                contentManager.ToggleWritingIndicator(loopID, true);
+                if (!replaying) yield return new WaitForSeconds(typingTime);
+                contentManager.ToggleWritingIndicator(loopID, false);
+                contentManager.AddNewMessage(loopID, line.text, typingTime);
+            }
+            node = channel.GetNodeByIdentifier(nextEdge.nextNodeIdentifier);
+        }
+    }
+}
