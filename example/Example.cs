@@ -12,6 +12,7 @@ public class Example {
     public const float FRAME = 1 / 30f;
 
     private readonly SceneBuilder.Scene scene;
+    public SceneBuilder.Scene Scene { get { return scene; } }
     private readonly HashSet<Text> shown = new HashSet<Text>();
     private readonly List<Button> options = new List<Button>();
     private string infoLine = string.Empty;
@@ -124,6 +125,13 @@ public class Example {
             EngineHost.Step(FRAME);
             PrintNew();
         }
+    }
+
+    /// <summary>
+    /// Every text in Hanna's feed, top to bottom: messages, busy notes and options.
+    /// </summary>
+    public List<string> FeedTexts() {
+        return new List<Text>(scene.feed.GetComponentsInChildren<Text>()).ConvertAll(t => t.text);
     }
 
     /// <summary>
