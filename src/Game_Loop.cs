@@ -38,7 +38,8 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
     private IEnumerator Play(int loopID, Story_Node node) {
         while (node != null) {
             Game_Commands.Reactions reaction = commands.Resolve(node.command, node, loopID);
-            while (reaction == Game_Commands.Reactions.waitForMinigameSuccess) {
+            // A replay goes on past a minigame: it was won before the later saved steps.
+            while (reaction == Game_Commands.Reactions.waitForMinigameSuccess && !Savegame.I.HasNodesInLoadingList()) {
                 yield return null;
                 reaction = commands.Resolve(node.command, node, loopID);
             }
@@ -47,12 +48,15 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
                 case Game_Commands.Reactions.storyEnded:
                     contentManager.AddEndIndicator(loopID);
                     contentManager.EndLoopArea(loopID);
+                    EndReplay(node);
                     yield break;
                 case Game_Commands.Reactions.breakLoop:
                     contentManager.EndLoopArea(loopID);
+                    EndReplay(node);
                     yield break;
                 case Game_Commands.Reactions.paywall:
                     PaywallManager.I.Show();
+                    EndReplay(node);
                     yield break;
                 case Game_Commands.Reactions.switchToChannel_1:
                 case Game_Commands.Reactions.switchToChannel_2:
@@ -65,6 +69,7 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
                     Savegame.SavedWaitTimes savedWait = Savegame.I.GetAllWaitTimes().Find(w => w.channelIdentifier == channel.identifier && w.identifier == node.identifier);
                     float waitTime = 0;
                     if (savedWait != null) {
+                        EndReplay(node);
                         waitTime = (float)(DateTime.Parse(savedWait.dateTimeString, null, System.Globalization.DateTimeStyles.RoundtripKind) - DateTime.Now).TotalSeconds;
                     } else if (!Savegame.I.HasNodesInLoadingList()) {
                         string[] bits = node.command.Split(' ');
@@ -97,6 +102,7 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
             }
             if (nextEdge == null) {
                 contentManager.EndLoopArea(loopID);
+                EndReplay(node);
                 yield break;
             }
 
@@ -110,5 +116,13 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
             }
             node = channel.GetNodeByIdentifier(nextEdge.nextNodeIdentifier);
         }
+    }
+
+    /// <summary>
+    /// The loop stops or waits out a saved downtime here, so the replay of this channel is over:
+    /// it leaves the loading list, and a saved decision still left in it no longer fits the story.
+    /// </summary>
+    private void EndReplay(Story_Node node) {
+        Savegame.I.GetNextSave(channel.identifier, node.identifier, true);
     }
 }
