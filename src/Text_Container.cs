@@ -8,16 +8,9 @@ public class Text_Container
 {
     public event Action OnTextChanged;
 
-    private readonly string text;
-
-    public Text_Container(string text = "")
-    {
-        this.text = text;
-    }
-
     public virtual string GetText()
     {
-        return text;
+        return string.Empty;
     }
 
     protected void RaiseTextChanged()
