@@ -20,8 +20,10 @@ public class HeartRates
     public HeartMonitorManager.HeartRate GetHeartRateCommand(List<string> commandBits)
     {
         string word = commandBits.Dequeue();
-        HeartMonitorManager.HeartRate rate;
-        if (word != null && Enum.TryParse(word, true, out rate) && Enum.IsDefined(typeof(HeartMonitorManager.HeartRate), rate)) return rate;
+        foreach (HeartMonitorManager.HeartRate rate in Enum.GetValues(typeof(HeartMonitorManager.HeartRate)))
+        {
+            if (rate.ToString().Equals(word, StringComparison.OrdinalIgnoreCase)) return rate;
+        }
 
         Debug.LogError("Game: " + channel.identifier + ": unknown heart rate: " + word);
         return default(HeartMonitorManager.HeartRate);

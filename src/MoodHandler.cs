@@ -22,8 +22,10 @@ public class MoodHandler
     public Mood GetMood(List<string> commandBits)
     {
         string word = commandBits.Dequeue();
-        Mood mood;
-        if (word != null && Enum.TryParse(word, true, out mood) && Enum.IsDefined(typeof(Mood), mood)) return mood;
+        foreach (Mood mood in Enum.GetValues(typeof(Mood)))
+        {
+            if (mood.ToString().Equals(word, StringComparison.OrdinalIgnoreCase)) return mood;
+        }
 
         Debug.LogError("Game: " + channel.identifier + ": unknown mood: " + word);
         return Mood.none;
