@@ -78,18 +78,19 @@ public class Example {
     }
 
     /// <summary>
-    /// Drags a finger through every landmark of the minigame, starting upward so the drag is not
-    /// taken for a swipe, and resting on each landmark until the line has caught up.
+    /// Drags a finger through the minigame's first count landmarks (all by default), starting
+    /// upward so the drag is not taken for a swipe, and resting on each landmark until the line
+    /// has caught up.
     /// </summary>
-    public void DragThroughLandmarks() {
+    public void DragThroughLandmarks(int count = int.MaxValue) {
         Vector2 start = scene.landmarks[0].transform.position;
         EngineHost.Touch(start, TouchPhase.Began);
         EngineHost.Step(FRAME);
         EngineHost.Touch(start + new Vector2(0, 30), TouchPhase.Moved);
         EngineHost.Step(FRAME);
         Vector2 position = start;
-        foreach (Landmark landmark in scene.landmarks) {
-            position = landmark.transform.position;
+        for (int l = 0; l < scene.landmarks.Length && l < count; l++) {
+            position = scene.landmarks[l].transform.position;
             for (int i = 0; i < 30; i++) {
                 EngineHost.Touch(position, TouchPhase.Moved);
                 EngineHost.Step(FRAME);

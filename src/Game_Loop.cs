@@ -38,10 +38,14 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
     private IEnumerator Play(int loopID, Story_Node node) {
         while (node != null) {
             Game_Commands.Reactions reaction = commands.Resolve(node.command, node, loopID);
-            // A replay goes on past a minigame: it was won before the later saved steps.
-            while (reaction == Game_Commands.Reactions.waitForMinigameSuccess && !Savegame.I.HasNodesInLoadingList()) {
-                yield return null;
-                reaction = commands.Resolve(node.command, node, loopID);
+            // A won minigame is kept in the savegame, so a replay goes on past it.
+            if (reaction == Game_Commands.Reactions.waitForMinigameSuccess && Savegame.I.GetSavestateByIdentifier(node.identifier) != 1) {
+                EndReplay(node);
+                while (reaction == Game_Commands.Reactions.waitForMinigameSuccess) {
+                    yield return null;
+                    reaction = commands.Resolve(node.command, node, loopID);
+                }
+                Savegame.I.SaveLandmark(node.identifier, 1);
             }
 
             switch (reaction) {
@@ -119,8 +123,9 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
     }
 
     /// <summary>
-    /// The loop stops or waits out a saved downtime here, so the replay of this channel is over:
-    /// it leaves the loading list, and a saved decision still left in it no longer fits the story.
+    /// The loop stops, or waits for a minigame or a saved downtime here, so the replay of this
+    /// channel is over: it leaves the loading list, and a saved decision still left in it no
+    /// longer fits the story.
     /// </summary>
     private void EndReplay(Story_Node node) {
         Savegame.I.GetNextSave(channel.identifier, node.identifier, true);

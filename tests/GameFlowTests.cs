@@ -112,6 +112,20 @@ public class GameFlowTests {
     }
 
     [Fact]
+    public void RestartWaitsForAMinigameNotWonYet() {
+        Example game = PlayToTimedChoice();
+        game.Do("2");
+        game.RunUntilWaiting();
+        EngineHost.Pause(true);
+        game = Game.Start(keepSave: true, seconds: 20);
+        Assert.False(GUI_LoadingScreen.I.gameObject.activeSelf);
+        Assert.DoesNotContain("You got it! Thank you.", game.FeedTexts());
+        game.Do("dots");
+        game.Run(3);
+        Assert.Contains("You got it! Thank you.", game.FeedTexts());
+    }
+
+    [Fact]
     public void PaywallStopsTheStoryAndBlocksSwiping() {
         Example game = PlayToDowntime();
         game.Run(20);

@@ -86,7 +86,7 @@ namespace DG.Tweening {
                     // As DOTween's safe mode: a failing tween is dropped, the others go on; the
                     // error is reported like an engine message's.
                     EngineHost.Exceptions.Add(e);
-                    Debug.LogError("DOTween: a tween failed and was killed: " + e);
+                    Debug.LogError("DOTween: a tween failed and was killed: " + e.GetType().Name + ": " + e.Message);
                     t.active = false;
                     t.Deactivate();
                 }
