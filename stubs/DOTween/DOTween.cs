@@ -44,15 +44,6 @@ namespace DG.Tweening {
             return n;
         }
 
-        // Readable state: the live top-level tweens that are playing.
-        public static int TotalPlayingTweens() {
-            int n = 0;
-            foreach (Tween t in tweens) {
-                if (t.active && t.playing && t.parent == null) n++;
-            }
-            return n;
-        }
-
         internal static TweenerCore<T1, T2, TO> Create<T1, T2, TO>(object target, DOGetter<T1> getter, DOSetter<T1> setter,
                 T2 endValue, float duration, Func<T1, T2, float, T1> lerp) where TO : struct, IPlugOptions {
             var t = new TweenerCore<T1, T2, TO> {

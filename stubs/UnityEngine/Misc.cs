@@ -10,8 +10,6 @@ namespace UnityEngine {
     public static class Time {
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
-        public static float time { get { return (float)EngineHost.clock; } }
-        public static int frameCount { get { return EngineHost.frame; } }
     }
 
     // Settable by the host; 1080 x 1920 by default.
@@ -20,7 +18,7 @@ namespace UnityEngine {
         public static int height { get; set; } = 1920;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch {
         public Vector2 position { get; set; }
@@ -41,10 +39,6 @@ namespace UnityEngine {
 
     public static class Debug {
         public static void Log(object message) {
-            Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message) {
             Console.WriteLine(message);
         }
 
@@ -92,16 +86,6 @@ namespace UnityEngine {
             return Values.ContainsKey(key);
         }
 
-        public static void DeleteKey(string key) {
-            Values.Remove(key);
-            Save();
-        }
-
-        public static void DeleteAll() {
-            Values.Clear();
-            Save();
-        }
-
         public static void Save() {
             File.WriteAllLines(FilePath, Values.Select(kv => kv.Key + "\t" + kv.Value));
         }
@@ -111,7 +95,7 @@ namespace UnityEngine {
         }
     }
 
-    public enum SystemLanguage { Chinese, Dutch, English, French, German, Italian, Japanese, Portuguese, Russian, Spanish, Unknown }
+    public enum SystemLanguage { Chinese, Dutch, English, French, German, Italian, Japanese, Portuguese, Russian, Spanish }
 
     public static class Application {
         // $PERSISTENT_DATA_PATH, else ./PersistentData; created when missing.

@@ -19,10 +19,6 @@ namespace UnityEngine {
             set { NameHolder.objName = value ?? ""; }
         }
 
-        public override string ToString() {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public override bool Equals(object other) {
             return ReferenceEquals(this, other);
         }
@@ -125,8 +121,6 @@ namespace UnityEngine {
                 EngineHost.Sync(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return enabledCalled; } }
     }
 
     public class MonoBehaviour : Behaviour {
@@ -173,8 +167,6 @@ namespace UnityEngine {
         internal readonly List<Component> components = new List<Component>();
         internal bool selfActive = true;
         private readonly RectTransform rectTransform;
-
-        public GameObject() : this("New Game Object") { }
 
         // Every GameObject has a RectTransform; a new one is active and has no parent.
         public GameObject(string name) {
