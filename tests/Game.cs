@@ -23,4 +23,15 @@ public static class Game {
         if (seconds > 0) game.Run(seconds);
         return game;
     }
+
+    /// <summary>
+    /// Hanna's first choice answered: her timed choice is open.
+    /// </summary>
+    public static Example PlayToTimedChoice() {
+        Example game = Start();
+        game.RunUntilWaiting();
+        Xunit.Assert.True(game.Do("1"));
+        game.RunUntilWaiting();
+        return game;
+    }
 }

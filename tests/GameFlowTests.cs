@@ -10,16 +10,8 @@ using Xunit;
 public class GameFlowTests {
     const string Greeting = "Hello? Is anyone on this channel?", Chased = "Someone is coming! What do I do?", TimedOut = "Why don't you answer?!";
 
-    static Example PlayToTimedChoice() {
-        Example game = Game.Start();
-        game.RunUntilWaiting();
-        Assert.True(game.Do("1"));
-        game.RunUntilWaiting();
-        return game;
-    }
-
     static Example PlayToDowntime() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         game.Do("2");
         game.RunUntilWaiting();
         game.Do("dots");
@@ -43,7 +35,7 @@ public class GameFlowTests {
 
     [Fact]
     public void TappingAnOptionFollowsItsEdgeAndSavesTheDecision() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         List<string> feed = game.FeedTexts();
         Assert.Contains("Somewhere north of the river, I think.", feed);
         Assert.DoesNotContain("Oh. Well, goodbye then.", feed);
@@ -67,7 +59,7 @@ public class GameFlowTests {
 
     [Fact]
     public void TimedChoiceLeftAloneTakesTheTimeoutEdge() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         game.Run(6);
         Assert.Contains(TimedOut, game.FeedTexts());
         Assert.All(TimerBars(game), bar => Assert.Equal(1, bar.fillAmount));
@@ -77,7 +69,7 @@ public class GameFlowTests {
 
     [Fact]
     public void AnsweredTimedChoiceDoesNotTimeOutLater() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         game.Do("2");
         game.Run(6);
         Assert.DoesNotContain(TimedOut, game.FeedTexts());
@@ -113,7 +105,7 @@ public class GameFlowTests {
 
     [Fact]
     public void RestartWaitsForAMinigameNotWonYet() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         game.Do("2");
         game.RunUntilWaiting();
         EngineHost.Pause(true);
@@ -157,7 +149,7 @@ public class GameFlowTests {
 
     [Fact]
     public void RestartReplaysTheFeedAndContinuesAtTheOpenChoice() {
-        List<string> feed = PlayToTimedChoice().FeedTexts();
+        List<string> feed = Game.PlayToTimedChoice().FeedTexts();
         EngineHost.Pause(true);
 
         Example game = Game.Start(keepSave: true);
@@ -170,7 +162,7 @@ public class GameFlowTests {
 
     [Fact]
     public void WatchSaveHandedInBeforeStartIsMergedAndReplayed() {
-        string watchSave = PlayToTimedChoice().Scene.root.GetComponentInChildren<WatchCommunicationManager>().LastSentSavegame;
+        string watchSave = Game.PlayToTimedChoice().Scene.root.GetComponentInChildren<WatchCommunicationManager>().LastSentSavegame;
 
         Example game = Game.Start();
         WonderSingleton<WatchCommunicationManager>.I.WatchSaveString = watchSave;

@@ -13,19 +13,11 @@ public class MilitaryTests {
     const string Question = "Give them Hanna's position?", Transmitted = "Position transmitted. Squad on the way.",
         Silent = "Transmitter silent. Case closed.", Decoded = "You got it! Thank you.";
 
-    static Example PlayToTimedChoice() {
-        Example game = Game.Start();
-        game.RunUntilWaiting();
-        game.Do("1");
-        game.RunUntilWaiting();
-        return game;
-    }
-
     /// <summary>
     /// Hanna's first choice answered: channel_2 starts, and its question is open from about 8 s.
     /// </summary>
     static Example PlayToQuestion() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         game.Run(2);
         return game;
     }
@@ -35,7 +27,7 @@ public class MilitaryTests {
     /// waits for the minigame.
     /// </summary>
     static Example PlayToMinigame() {
-        Example game = PlayToTimedChoice();
+        Example game = Game.PlayToTimedChoice();
         game.Do("2");
         game.RunUntilWaiting();
         return game;
