@@ -76,8 +76,7 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
                         EndReplay(node);
                         waitTime = (float)(DateTime.Parse(savedWait.dateTimeString, null, System.Globalization.DateTimeStyles.RoundtripKind) - DateTime.Now).TotalSeconds;
                     } else if (!Savegame.I.HasNodesInLoadingList()) {
-                        string[] bits = node.command.Split(' ');
-                        float.TryParse(bits[bits.Length - 1], out waitTime);
+                        waitTime = DowntimeSeconds(node);
                         Savegame.I.SaveWait(channel.identifier, node.identifier, DateTime.Now.AddSeconds(waitTime).ToString("o"));
                     }
                     if (waitTime > 0) yield return new WaitForSeconds(waitTime);
@@ -120,6 +119,16 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
             }
             node = channel.GetNodeByIdentifier(nextEdge.nextNodeIdentifier);
         }
+    }
+
+    /// <summary>
+    /// The seconds after "downtime" in the node's command; 0 when none are given.
+    /// </summary>
+    public static float DowntimeSeconds(Story_Node node) {
+        string[] bits = node.command.Split(' ');
+        float seconds;
+        float.TryParse(bits[bits.Length - 1], out seconds);
+        return seconds;
     }
 
     /// <summary>

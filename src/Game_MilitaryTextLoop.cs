@@ -32,10 +32,7 @@ public class Game_MilitaryTextLoop : MonoBehaviour, I_Game_Loop {
             }
             if (reaction == Game_Commands.Reactions.breakLoop || reaction == Game_Commands.Reactions.storyEnded) yield break;
             if (reaction == Game_Commands.Reactions.downtime) {
-                string[] bits = node.command.Split(' ');
-                float waitTime;
-                float.TryParse(bits[bits.Length - 1], out waitTime);
-                yield return new WaitForSeconds(waitTime);
+                yield return new WaitForSeconds(Game_Loop.DowntimeSeconds(node));
             }
 
             // The military channel offers no choices: only the edge followed without one is taken.
