@@ -48,6 +48,9 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
                 Savegame.I.SaveLandmark(node.identifier, 1);
             }
 
+            // A node where the loop stops never reaches Interpret, so its ambient runs here.
+            if (reaction == Game_Commands.Reactions.storyEnded || reaction == Game_Commands.Reactions.breakLoop || reaction == Game_Commands.Reactions.paywall) ambients.Resolve(node.ambient, node, loopID);
+
             switch (reaction) {
                 case Game_Commands.Reactions.storyEnded:
                     contentManager.AddEndIndicator(loopID);
@@ -69,13 +72,14 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
                 case Game_Commands.Reactions.downtime:
                     contentManager.AddBusyText(loopID);
                     // A wait saved before a restart only waits what is left of it. Replaying past a
-                    // downtime that has ended does not wait at all.
+                    // downtime that has ended does not wait at all, nor report its chapter again.
                     Savegame.SavedWaitTimes savedWait = Savegame.I.GetAllWaitTimes().Find(w => w.channelIdentifier == channel.identifier && w.identifier == node.identifier);
+                    bool replayed = savedWait == null && Savegame.I.HasNodesInLoadingList();
                     float waitTime = 0;
                     if (savedWait != null) {
                         EndReplay(node);
                         waitTime = (float)(DateTime.Parse(savedWait.dateTimeString, null, System.Globalization.DateTimeStyles.RoundtripKind) - DateTime.Now).TotalSeconds;
-                    } else if (!Savegame.I.HasNodesInLoadingList()) {
+                    } else if (!replayed) {
                         waitTime = DowntimeSeconds(node);
                         Savegame.I.SaveWait(channel.identifier, node.identifier, DateTime.Now.AddSeconds(waitTime).ToString("o"));
                     }
@@ -83,7 +87,7 @@ public class Game_Loop : MonoBehaviour, I_Game_Loop {
                     Savegame.I.DeleteWait(channel.identifier, node.identifier);
                     contentManager.AddConnectionResumedText(loopID);
                     Session++;
-                    AppAnalytics.ReachedChapter(Session);
+                    if (!replayed) AppAnalytics.ReachedChapter(Session);
                     break;
             }
 

@@ -24,7 +24,7 @@ public class AmbientTests : IDisposable {
     /// <summary>
     /// The top colour the scene's sky has for a mood.
     /// </summary>
-    static Color Sky(Mood mood) {
+    internal static Color Sky(Mood mood) {
         SkyboxGradient sky = UnityEngine.Object.FindObjectOfType<SkyboxGradient>();
         var gradients = (SkyboxGradient.GradientByMood[])typeof(SkyboxGradient).GetField("gradientByMood", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sky);
         return Array.Find(gradients, g => g.mood == mood).gradient.topColor;
@@ -34,7 +34,7 @@ public class AmbientTests : IDisposable {
         return Math.Abs(a.r - b.r) + Math.Abs(a.g - b.g) + Math.Abs(a.b - b.b);
     }
 
-    static void Near(Color expected, Color actual) {
+    internal static void Near(Color expected, Color actual) {
         Assert.True(Off(expected, actual) < 0.02f, expected.r + "," + expected.g + "," + expected.b + " != " + actual.r + "," + actual.g + "," + actual.b);
     }
 

@@ -128,12 +128,14 @@ public class GameFlowTests {
         game.Run(2);
         Assert.True(ChannelSwiping.I.onMainChannel);
         Assert.Equal(feed, game.FeedTexts());
+        Assert.Contains(Analytics.sentEvents, e => e.name == "SessionReached");
 
         EngineHost.Pause(true);
         game = Game.Start(keepSave: true, seconds: 1);
         Assert.False(GUI_LoadingScreen.I.gameObject.activeSelf);
         Assert.True(PaywallManager.I.Visible);
         Assert.Equal(feed, game.FeedTexts());
+        Assert.DoesNotContain(Analytics.sentEvents, e => e.name == "SessionReached");
     }
 
     [Fact]
@@ -145,6 +147,7 @@ public class GameFlowTests {
         List<string> feed = game.FeedTexts();
         Assert.Equal("Oh. Well, goodbye then.", feed[feed.Count - 1]);
         Assert.Equal("Content", Object.FindObjectOfType<GUI_ContentManager>().GetLoopParent(1).name);
+        AmbientTests.Near(AmbientTests.Sky(MoodHandler.Mood.none), game.Scene.skyTop.color);
     }
 
     [Fact]
