@@ -36,6 +36,7 @@ public class ConnectDots : MonoBehaviour
 	[SerializeField] int minigameVersion = 1;
 	bool demoing = true;
 	[SerializeField] Landmark[] demoPoints;
+	Tween demoTween;
 
 	[SerializeField] float rewindSpeed = 100;
 
@@ -86,7 +87,7 @@ public class ConnectDots : MonoBehaviour
 
 				bool tweening = true;
 
-				DOTween.To(() => points[points.Count - 1], x => points[points.Count - 1] = x, curPoint, 1f)
+				demoTween = DOTween.To(() => points[points.Count - 1], x => points[points.Count - 1] = x, curPoint, 1f)
 					.OnComplete(() => { tweening = false; });
 
 				while (demoing && tweening)
@@ -121,6 +122,8 @@ public class ConnectDots : MonoBehaviour
 
 		PlayerPrefs.SetInt("minigame_tut", minigameVersion);
 
+		// The running demo segment would go on writing its tip into the cleared list.
+		demoTween.Kill();
 		points.Clear();
 	}
 

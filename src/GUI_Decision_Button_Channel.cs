@@ -7,7 +7,7 @@ public class GUI_Decision_Button_Channel : GUI_Decision_Button {
     /// Rebinds the handler so the unread suffix is appended again after every text change.
     /// </summary>
     public override void SetText(Text_Container text) {
-        if (text != null) text.OnTextChanged -= CheckMessageCount;
+        if (this.text != null) this.text.OnTextChanged -= CheckMessageCount;
         base.SetText(text);
         if (text != null) text.OnTextChanged += CheckMessageCount;
     }
@@ -23,9 +23,10 @@ public class GUI_Decision_Button_Channel : GUI_Decision_Button {
     }
 
     /// <summary>
-    /// With a count of 3 this appends " (3)" to the shown text. At zero the text is left unchanged.
+    /// Shows the text again, with " (3)" appended for a count of 3. At zero it shows no count.
     /// </summary>
     private void CheckMessageCount() {
+        ShowText();
         if (unreadMessageCount > 0) {
             textObj.text += " (" + unreadMessageCount + ")";
         }

@@ -50,6 +50,8 @@ public class GUI_LoadingScreen : WonderSingleton<GUI_LoadingScreen> {
     }
 
     private void ShowLoadingScreen(float activeTime) {
+        // A hide still fading out would deactivate the screen just shown.
+        loadingIndicator.DOKill();
         gameObject.SetActive(true);
         minActiveTime = activeTime;
         enabled = minActiveTime > 0;

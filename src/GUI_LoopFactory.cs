@@ -89,9 +89,11 @@ public class GUI_LoopFactory : WonderSingleton<GUI_LoopFactory> {
                 // This channel reuses the scene's military loop, and the location scroller serves
                 // as its content target.
                 militaryLoop.Init(channel, new Game_Commands(Game_ItemHolder.I, channel, es_LocationScrollerController, false));
+                Destroy(ngo1);
                 loopsByIdentifier.Add(channel.identifier, militaryLoop);
                 return militaryLoop;
             default:
+                Destroy(ngo1);
                 return null;
         }
     }

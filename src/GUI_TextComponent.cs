@@ -7,7 +7,7 @@ using UnityEngine.UI;
 public class GUI_TextComponent : MonoBehaviour {
     [SerializeField]
     protected Text textObj;
-    private Text_Container text;
+    protected Text_Container text;
 
     /// <summary>
     /// A handler a subclass adds after calling this runs after the refresh.
@@ -19,7 +19,7 @@ public class GUI_TextComponent : MonoBehaviour {
         ShowText();
     }
 
-    private void ShowText() {
+    protected void ShowText() {
         textObj.text = text != null ? text.GetText() : string.Empty;
     }
 

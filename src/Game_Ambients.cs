@@ -101,6 +101,12 @@ public class Game_Ambients
 
 			List<MoodHandler.Mood> colors = new List<MoodHandler.Mood>();
 
+			if(commandBits.Count == 0)
+			{
+				LogResolveError("The light command was not followed by a mood");
+				return false;
+			}
+
 			// light a color fade to another
 			// colors are resolved until: not chained or fast end with end
 			// one start color is always resolved 
@@ -124,7 +130,7 @@ public class Game_Ambients
 			{ // There should be a fade after color list here
 				tCommand = commandBits.Dequeue();
 
-				if(tCommand.Equals(FADE))
+				if(FADE.Equals(tCommand))
 				{
 					int length = 0;
 					if(!int.TryParse(commandBits[0], out length))
@@ -147,7 +153,7 @@ public class Game_Ambients
 		else if(tCommand.Equals(HEARTCOMMAND_1))
 		{	// Commands with heartRates:
 			// "heart" alone is the split keyword, so "rate" must be the next word.
-			if(!commandBits[0].Equals(HEARTCOMMAND_2))
+			if(commandBits.Count == 0 || !commandBits[0].Equals(HEARTCOMMAND_2))
 			{
 				LogResolveError("The current command queue was missing the word rate");
 				return false;
@@ -179,7 +185,7 @@ public class Game_Ambients
 			{ // There should be a fade after color list here
 				tCommand = commandBits.Dequeue();
 
-				if(tCommand.Equals(FADE))
+				if(FADE.Equals(tCommand))
 				{
 					int length = 0;
 					if(!int.TryParse(commandBits[0], out length))
@@ -189,6 +195,11 @@ public class Game_Ambients
 					}
 
 					heartMonitor.SetHeartRatesOverTime(heartRates, length);
+				}
+				else
+				{
+					LogResolveError("Despite a heart rate chain of " + heartRates.Count +" there is no fade command");
+					return false;
 				}
 			}
 

@@ -16,7 +16,7 @@ public class Game_ItemHolder : IResetable {
     /// </summary>
     private static Dictionary<string, Story_Item> allItems = new Dictionary<string, Story_Item>();
 
-    private Dictionary<string, Game_Item> itemsByIdentifier = new Dictionary<string, Game_Item>();
+    private Dictionary<string, Game_Item> itemsByIdentifier = new Dictionary<string, Game_Item>(StringComparer.OrdinalIgnoreCase);
 
     private static Action<Story_Item> onItemAdded;
 
@@ -47,8 +47,7 @@ public class Game_ItemHolder : IResetable {
     }
 
     private void AddGeneralItemIntern(Story_Item item) {
-        // Keys are compared case-sensitively, and commands pass lowercased names, so identifiers
-        // with capitals are never found.
+        // Keys are compared ignoring case, since commands pass lowercased names.
         itemsByIdentifier.Add(item.identifier, StoryItemToGameItem(item));
     }
 

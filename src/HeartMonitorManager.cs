@@ -53,6 +53,7 @@ public class HeartMonitorManager : I_HeartMonitor
 
     public void FadeIn()
     {
+        isActive = true;
         foreach (var monitor in monitors)
         {
             monitor.FadeIn();
@@ -61,6 +62,7 @@ public class HeartMonitorManager : I_HeartMonitor
 
     public void FadeOut()
     {
+        isActive = false;
         foreach (var monitor in monitors)
         {
             monitor.FadeOut();

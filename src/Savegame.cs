@@ -280,12 +280,12 @@ public class Savegame
 
         // On a mismatch the saved history is cut from the mismatching node onward. Example: 5
         // saved, 2 still unloaded after taking the third gives RemoveRange(5-2-1, 3), which
-        // removes indices 2 to 4.
+        // removes indices 2 to 4. A peek leaves the node in the list, so it is not counted twice.
         if(!ns.identifier.Equals(revisionIdentifier))
         {
             Debug.LogError("Game: node identifier is not equal to revisionIdentifier, savegame corrupted: \nsaved Node: " + ns.identifier + "/ wanted save for node: " + revisionIdentifier);
 
-            savedNodesByIdentifier[channelIdentifier].RemoveRange(savedNodesByIdentifier[channelIdentifier].Count - notLoadedSaves[channelIdentifier].Count - 1, notLoadedSaves[channelIdentifier].Count+1);
+            savedNodesByIdentifier[channelIdentifier].RemoveRange(savedNodesByIdentifier[channelIdentifier].Count - notLoadedSaves[channelIdentifier].Count - (peekOnly ? 0 : 1), notLoadedSaves[channelIdentifier].Count + (peekOnly ? 0 : 1));
             notLoadedSaves[channelIdentifier].Clear();
             return -1;
         }
@@ -404,8 +404,11 @@ public class Savegame
 
         // After a merge without conflict, the stamp and the last selection are taken from the
         // other save, whichever is newer.
-        lastSelectionStamp = otherSave.lastSelectionStamp;
-		lastSelectionIdentifier = otherSave.lastSelectionIdentifier;
+        if (otherSave.lastSelectionStamp > lastSelectionStamp)
+        {
+            lastSelectionStamp = otherSave.lastSelectionStamp;
+            lastSelectionIdentifier = otherSave.lastSelectionIdentifier;
+        }
 
     }
 

@@ -57,6 +57,8 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 	Sequence masterSequence;
 
 	private int siblingIndex;
+	// The colours on screen when an override began; null while no override is shown.
+	private Color[] colorsBeforeOverride;
 
 	[System.Serializable]
 	public class GradientByMood
@@ -97,7 +99,10 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 
 	private void Update()
 	{
-		if (!useWaberGefuddel) return;
+		// The drift holds while an override is shown. Unscaled time keeps it running while
+		// Time.timeScale is 0; the clock moves once a frame.
+		if (!useWaberGefuddel || colorsBeforeOverride != null) return;
+		this.startTime = this.startTime + Time.unscaledDeltaTime;
 
 		if (shiftColors)
 		{
@@ -145,9 +150,6 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 
 	private Color MixColorWithNoise(Color targetColor)
 	{
-		// Unscaled time keeps the drift running while Time.timeScale is 0. The clock advances on
-		// every call, so it moves once per image each frame.
-		this.startTime = this.startTime + Time.unscaledDeltaTime;
 		float time = this.startTime;
 		time *= this.colorShiftSpeed;
 		float num = Mathf.PerlinNoise(time, this.noiseOffsetValues.x);
@@ -344,6 +346,10 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 	{
 		// Pauses rather than kills, so ResetMood can resume the same transition.
 		masterSequence.Pause();
+		if (colorsBeforeOverride == null)
+		{
+			colorsBeforeOverride = new Image[] { moodImgTop, moodImgBot, moodImgLeft }.Select(img => img != null ? img.color : Color.white).ToArray();
+		}
 		var gradient = GradientForMood(mood);
 
 		if (moodImgTop != null)
@@ -366,6 +372,14 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 
 	public void ResetMood()
 	{
+		// A finished transition was auto-killed and plays no more, so the colours from before the
+		// override come back; a paused one resumes from them.
+		Image[] images = { moodImgTop, moodImgBot, moodImgLeft };
+		for (int i = 0; colorsBeforeOverride != null && i < images.Length; i++)
+		{
+			if (images[i] != null) images[i].color = colorsBeforeOverride[i];
+		}
+		colorsBeforeOverride = null;
 		masterSequence.Play();
 		GetComponent<RectTransform>().SetSiblingIndex(siblingIndex);
 	}

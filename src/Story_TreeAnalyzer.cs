@@ -135,6 +135,8 @@ public class Story_TreeAnalyzer {
 		int snapShot = itemHolder.SnapshotItems ();
 
 		LineHolder newHolder = new LineHolder (edge);
+		// Each chain has its own last node; an edge with no content reaches none.
+		Story_Node nextNode = null;
 
 		// Follows a linear chain of edges. It stops when an edge has no content, a node resolves
 		// to downtime, or a node offers choices.

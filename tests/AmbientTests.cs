@@ -48,6 +48,21 @@ public class AmbientTests : IDisposable {
         Assert.InRange(Off(before, top.color), 0.05f, Off(before, Sky(Mood.joy)) - 0.05f);
         game.Run(1.1f);
         Near(Sky(Mood.joy), top.color);
+
+        // An override shows its mood at once; a reset brings the finished mood back.
+        SkyboxGradient sky = UnityEngine.Object.FindObjectOfType<SkyboxGradient>();
+        sky.OverrideMood(Mood.fear);
+        Near(Sky(Mood.fear), top.color);
+        sky.ResetMood();
+        game.Run(0.1f);
+        Near(Sky(Mood.joy), top.color);
+
+        // A mood the sky doesn't list fades to white.
+        FieldInfo gradients = typeof(SkyboxGradient).GetField("gradientByMood", BindingFlags.NonPublic | BindingFlags.Instance);
+        gradients.SetValue(sky, Array.FindAll((SkyboxGradient.GradientByMood[])gradients.GetValue(sky), g => g.mood != Mood.calm));
+        Assert.True(Ambients().Resolve("light calm", null, 1));
+        game.Run(2.1f);
+        Near(Color.white, top.color);
     }
 
     [Fact]

@@ -10,7 +10,8 @@ public class CommandTests : IDisposable {
     readonly Game_Commands commands = For("channel_1");
 
     public CommandTests() {
-        ItemTests.Catalog("radio*", "map", "key");
+        // The catalog may spell an item with capitals; commands arrive lowercased.
+        ItemTests.Catalog("radio*", "map", "Key");
         Game_ItemHolder.I.AddItem("key", 3);
         Game_Commands.onCommandResolveError = (channel, error) => errors.Add(channel + ": " + error);
     }

@@ -67,8 +67,13 @@ public class EffectsTests {
         Assert.Equal(0.5f, game.Scene.heartDot.color.g, 3);
         game.Run(2);
         Assert.Equal(0, Mixer(game, "c1_heart_vol"));
-        Assert.Equal(1, Loop("heartBeat", HeartBeats.loop_heartbeat_03).volume);
-        Assert.Equal(1, Loop("heartBeat_veins", HeartBeats.loop_veins_02).volume);
+        // The first rate's heartbeat came in at 2.03 s; High's comes in once that one has played
+        // its 7 s, at 10.03 s, and fades in over it.
+        AudioSource high = Loop("heartBeat", HeartBeats.loop_heartbeat_03);
+        Assert.InRange(high.time, 1, 2);
+        Assert.InRange(high.volume, 0.3f, 0.9f);
+        Assert.True(Loop("heartBeat", HeartBeats.loop_heartbeat_01).isPlaying);
+        Assert.Equal(high.volume, Loop("heartBeat_veins", HeartBeats.loop_veins_02).volume);
 
         // The timed choice runs out: "heart rate veryhigh" blends in VeryHigh's own 1 s.
         for (int i = 0; i < 300 && HeartMonitorManager.I.currentHeartrate == High; i++) EngineHost.Step(Example.FRAME);
@@ -107,6 +112,17 @@ public class EffectsTests {
         game.Run(0.2f);
         Assert.InRange(next.time, 0.05f, 0.2f);
         Assert.True(Loop("heartBeat", HeartBeats.loop_heartbeat_01).isPlaying);
+
+        // A change during the cross-fade keeps the new heartbeat playing, and the next one waits
+        // for its minimum runtime: 18.03 s.
+        HeartMonitorManager.I.SetMood(HeartMonitorManager.HeartRate.VeryHigh);
+        AudioSource last = Loop("heartBeat", HeartBeats.loop_heartbeat_04);
+        Assert.Equal(HeartBeats.loop_heartbeat_03.ToString(), next.clip.name);
+        game.Run(7.8f);
+        Assert.True(next.isPlaying);
+        Assert.Equal(0, last.time);
+        game.Run(0.2f);
+        Assert.InRange(last.time, 0.05f, 0.2f);
     }
 
     [Fact]

@@ -79,6 +79,26 @@ public class GameFlowTests {
     }
 
     [Fact]
+    public void ChannelButtonShowsOneUnreadCountOfItsOwnTextAndNoneWhenCleared() {
+        EngineHost.Reset();
+        GameObject holder = new GameObject("Channel");
+        holder.AddComponent<Button>();
+        Text label = holder.AddComponent<Text>();
+        GUI_Decision_Button_Channel button = holder.AddComponent<GUI_Decision_Button_Channel>();
+        EngineHost.SetField(button, "textObj", label);
+        Text_Localized first = new Text_Localized(), second = new Text_Localized();
+        second.SetText("en", "Military");
+        button.SetText(first);
+        button.SetText(second);
+        button.AddUnreadMessage();
+        button.AddUnreadMessage();
+        first.SetText("en", "Hanna");
+        Assert.Equal("Military (2)", label.text);
+        button.ClearUnreadMessages();
+        Assert.Equal("Military", label.text);
+    }
+
+    [Fact]
     public void DowntimeShowsBusyNoteWaitsAndStartsTheNextSession() {
         Example game = PlayToDowntime();
         Assert.Contains("Hanna is offline.", game.FeedTexts());

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
@@ -193,9 +194,13 @@ public class MilitaryTests {
         Assert.Equal(0, DecryptedAlpha());
         Assert.DoesNotContain(Decoded, game.FeedTexts());
 
+        // Stopped while the demo's line is on its way to the second point.
+        List<Vector2> points = (List<Vector2>)typeof(ConnectDots).GetField("points", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Object.FindObjectOfType<ConnectDots>());
+        for (int i = 0; i < 300 && points.Count != 2; i++) EngineHost.Step(Example.FRAME);
         game.Tap(game.Scene.tutorial);
         game.Run(1.5f);
         Assert.True(game.Scene.tutorial == null);
+        Assert.Empty(EngineHost.Exceptions);
         EngineHost.Pause(true);
         game = Game.Start(keepSave: true, seconds: Example.FRAME);
         Assert.True(game.Scene.tutorial == null);

@@ -35,6 +35,7 @@ public class SavegameTests {
 
     [Theory]
     [InlineData("channel_1,n2:1", "channel_1,n2:1|channel_2,mc_2:1", "date:0105140709:n5|channel_1,n2:1|channel_2,mc_2:1", "channel_2", "mc_2", 1)]
+    [InlineData("channel_1,n2:1", "channel_2,mc_2:1|channel_1,n2:1", "date:0105140709:n5|channel_1,n2:1|channel_2,mc_2:1", "channel_2", "mc_2", 1)]
     [InlineData("channel_1,n2:-1", "channel_1,n2:1,n5:0", "date:0105140709:n5|channel_1,n2:-1,n5:0", "channel_1", "n5", 0)]
     [InlineData("channel_1,n2:1", "channel_1,n2:2,n5:0", "date:0101000000:n2|channel_1,n2:1", "channel_1", "n5", -1)]
     public void WatchSaveMergesIntoOwn(string own, string watch, string merged, string channel, string node, int next) {
@@ -53,6 +54,12 @@ public class SavegameTests {
         Assert.Equal(-1, Savegame.I.GetNextSave("channel_1", "n3"));
         Assert.False(Savegame.I.HasNodesInLoadingList());
         Assert.EndsWith("|channel_1,n1:0,n2:1", Savegame.I.ToString());
+
+        // A peek, as the loop makes where it stops, cuts from the node it looked at.
+        Savegame.I.BuildLoadingList();
+        Assert.Equal(0, Savegame.I.GetNextSave("channel_1", "n1"));
+        Assert.Equal(-1, Savegame.I.GetNextSave("channel_1", "n3", true));
+        Assert.EndsWith("|channel_1,n1:0", Savegame.I.ToString());
     }
 
     [Fact]

@@ -27,6 +27,11 @@ public class StoryTests {
             ,line,,d1,,,,Six
             ,edge,d2,4,5,,,Go
             ,node,5,,,end,,
+            ,node,6,,,,,
+            ,edge,g1,6,7,,,Stay
+            ,edge,g2,6,4,,,Go on
+            ,node,7,,,item add key,,
+            ,edge,f1,7,7,,,
             """);
         return Story_Holder.GetHolder("test_story");
     }
@@ -74,7 +79,13 @@ public class StoryTests {
     [Fact]
     public void TreeAnalyzerCountsEndingsWithItemsRestoredBetweenBranches() {
         ItemTests.Catalog("key");
-        Assert.Equal(new[] { "d1", "d2", "d2" }, Endings(new Story_TreeAnalyzer().Analyze(Story())));
+        Story_TreeAnalyzer analyzer = new Story_TreeAnalyzer();
+        Assert.Equal(new[] { "d1", "d2", "d2" }, Endings(analyzer.Analyze(Story())));
+        // 7 adds the key and loops; the branch beside it starts without the key.
+        Assert.Equal(new[] { "g1", "d2" }, Endings(analyzer.Analyze(Story(), "6")));
+        // An edge that leads nowhere analyses no node left over from the last walk (7 loops).
+        analyzer.Analyze(Story(), "7");
+        Assert.Null(analyzer.Analyze(Story(), "none", true).nextNode);
     }
 
     [Fact]

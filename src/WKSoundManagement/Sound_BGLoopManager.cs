@@ -164,11 +164,12 @@ namespace WKSoundManagement
             DOTween.Kill(group.unusedSource);
             group.unusedSource.DOFade(clip.volume, 4).SetDelay(nextSwitchableTimestamp);
 
-            // The old source stops exactly when its 4 s fade-out ends. Used and unused swap only
-            // once that fade completes.
+            // The old source stops exactly when its 4 s fade-out ends. Used and unused swap as
+            // that fade starts, when the new track comes in, so a track scheduled during the fade
+            // replaces the old one and waits on the new one's runtime.
             group.usedSource.SetScheduledEndTime(now + nextSwitchableTimestamp + 4);
             DOTween.Kill(group.usedSource);
-            group.usedSource.DOFade(0, 4).SetDelay(nextSwitchableTimestamp).OnComplete(() => { group.ToggleSource(); });
+            group.usedSource.DOFade(0, 4).SetDelay(nextSwitchableTimestamp).OnStart(() => { group.ToggleSource(); });
 
             return nextSwitchableTimestamp;
         }
@@ -201,7 +202,9 @@ namespace WKSoundManagement
         public void Reset ()
         {
             // Unsubscribes first, so Start does not add the handlers twice. Unity also calls a
-            // method named Reset in the editor when the component is reset.
+            // method named Reset in the editor when the component is reset; outside play mode it
+            // does nothing.
+            if (!Application.isPlaying) return;
             OnDestroy();
             ChannelSwitchManager.I.Reset();
             Start();

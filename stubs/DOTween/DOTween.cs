@@ -125,6 +125,11 @@ namespace DG.Tweening {
             return t.SetLoops(loops);
         }
 
+        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween {
+            if (t != null) t.onStart = action;
+            return t;
+        }
+
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween {
             if (t != null) t.onComplete = action;
             return t;

@@ -21,7 +21,7 @@ namespace DG.Tweening {
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
-        internal TweenCallback onComplete, onKill, onStepComplete;
+        internal TweenCallback onStart, onComplete, onKill, onStepComplete;
         internal Sequence parent;
         internal bool active = true, playing = true, started, completeFired;
         internal int cycle;
@@ -80,6 +80,7 @@ namespace DG.Tweening {
             if (started) return;
             started = true;
             Startup();
+            onStart?.Invoke();
         }
 
         // complete: to the end (an infinite tween: to the end of its current loop) and OnComplete.

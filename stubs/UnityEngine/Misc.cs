@@ -110,6 +110,9 @@ namespace UnityEngine {
 
         // Settable by the host; English by default.
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+
+        // The host only runs the game, so it is always in play mode.
+        public static bool isPlaying { get { return true; } }
     }
 
     public class TextAsset : Object {
