@@ -150,31 +150,28 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 
 	private Color MixColorWithNoise(Color targetColor)
 	{
-		float time = this.startTime;
-		time *= this.colorShiftSpeed;
-		float num = Mathf.PerlinNoise(time, this.noiseOffsetValues.x);
+		float time = this.startTime * this.colorShiftSpeed;
+		float redOffset = Mathf.PerlinNoise(time, this.noiseOffsetValues.x);
 		// Noise is moved into -0.5..0.5 and scaled by magnitude/255. Magnitude 255 allows ±0.5 per
 		// channel; magnitude 1 allows about ±0.002.
-		num -= 0.5f;
-		num *= this.colorShiftMagnitude / 255f;
-		float num2 = Mathf.PerlinNoise(time, this.noiseOffsetValues.y);
-		num2 -= 0.5f;
-		num2 *= this.colorShiftMagnitude / 255f;
-		float num3 = Mathf.PerlinNoise(time, this.noiseOffsetValues.z);
-		num3 -= 0.5f;
-		num3 *= this.colorShiftMagnitude / 255f;
+		redOffset -= 0.5f;
+		redOffset *= this.colorShiftMagnitude / 255f;
+		float greenOffset = Mathf.PerlinNoise(time, this.noiseOffsetValues.y);
+		greenOffset -= 0.5f;
+		greenOffset *= this.colorShiftMagnitude / 255f;
+		float blueOffset = Mathf.PerlinNoise(time, this.noiseOffsetValues.z);
+		blueOffset -= 0.5f;
+		blueOffset *= this.colorShiftMagnitude / 255f;
 		if (!this.shiftColorsAlways)
 		{
 			// Ramps the drift in: with timeToFullShifting 1, the offset is at half strength after
 			// 0.5 s.
-			float num4 = Mathf.Clamp01(this.startTime / this.timeToFullShifting);
-			num *= num4;
-			num2 *= num4;
-			num3 *= num4;
+			float shiftStrength = Mathf.Clamp01(this.startTime / this.timeToFullShifting);
+			redOffset *= shiftStrength;
+			greenOffset *= shiftStrength;
+			blueOffset *= shiftStrength;
 		}
-		targetColor = new Color(targetColor.r + num, targetColor.g + num2, targetColor.b + num3, targetColor.a);
-
-		return targetColor;
+		return new Color(targetColor.r + redOffset, targetColor.g + greenOffset, targetColor.b + blueOffset, targetColor.a);
 	}
 
 	#endregion
@@ -182,9 +179,7 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 
 	private Sequence CreateGradientSequence(Gradient gradient, float transitionTime)
 	{
-		Sequence sequence = this.CreateDefaultSequence(gradient, transitionTime);
-
-		return sequence;
+		return this.CreateDefaultSequence(gradient, transitionTime);
 	}
 
 	private void startColorShifting()
@@ -234,18 +229,15 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 			// Each fade lasts transitionTime minus its delay, so every image finishes at
 			// transitionTime. For example, 2 s with a top delay of 0.5 s gives a 1.5 s fade that
 			// starts at 0.5 s.
-			Tweener target = moodImgTop.DOColor(gradient.topColor, transitionTime - gradient.delays.topFadeDelay).SetDelay(gradient.delays.topFadeDelay);
-			sequence.Insert(0f, target);
+			sequence.Insert(0f, moodImgTop.DOColor(gradient.topColor, transitionTime - gradient.delays.topFadeDelay).SetDelay(gradient.delays.topFadeDelay));
 		}
 		if (moodImgBot)
 		{
-			Tweener target2 = moodImgBot.DOColor(gradient.bottomColor, transitionTime - gradient.delays.bottomFadeDelay).SetDelay(gradient.delays.bottomFadeDelay);
-			sequence.Insert(0f, target2);
+			sequence.Insert(0f, moodImgBot.DOColor(gradient.bottomColor, transitionTime - gradient.delays.bottomFadeDelay).SetDelay(gradient.delays.bottomFadeDelay));
 		}
 		if (moodImgLeft)
 		{
-			Tweener target3 = moodImgLeft.DOColor(gradient.leftColor, transitionTime - gradient.delays.leftFadeDelay).SetDelay(gradient.delays.leftFadeDelay);
-			sequence.Insert(0f, target3);
+			sequence.Insert(0f, moodImgLeft.DOColor(gradient.leftColor, transitionTime - gradient.delays.leftFadeDelay).SetDelay(gradient.delays.leftFadeDelay));
 		}
 		return sequence;
 	}
@@ -308,7 +300,7 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 	{
 		if (Debug_Settings.I.showDetailedDebugLogs)
 		{
-			Debug.Log(StringExtensions.Yellow("Setting mood: " + mood));
+			Debug.Log(("Setting mood: " + mood).Yellow());
 		}
 		this.SetMoodsOverTime(new List<MoodHandler.Mood>() { mood }, this.transitionTimeDefault);
 	}
@@ -324,11 +316,11 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 		}
 		// Kills without completing. With drift enabled, the old sequence's OnKill still calls
 		// startColorShifting, so shiftColors must be cleared after this line.
-		TweenExtensions.Kill(this.masterSequence, false);
+		this.masterSequence.Kill(false);
 		this.masterSequence = DOTween.Sequence();
 		// The total time is split evenly: three moods over 6 s gives 2 s each, played back to
 		// back. An empty list appends nothing.
-		float transitionTime = totalTime / (float)mood.Count;
+		float transitionTime = totalTime / mood.Count;
 		for (int i = 0; i < mood.Count; i++)
 		{
 			this.masterSequence.Append(this.CreateGradientSequence(GradientForMood(mood[i]), transitionTime));
@@ -339,7 +331,7 @@ public class SkyboxGradient : MonoBehaviour, I_MoodEffect
 		// Stops the drift during the transition. It restarts from the reached colours when the
 		// sequence completes or is killed.
 		shiftColors = false;
-		this.masterSequence.OnComplete(new TweenCallback(this.startColorShifting)).OnKill(new TweenCallback(this.startColorShifting));
+		this.masterSequence.OnComplete(this.startColorShifting).OnKill(this.startColorShifting);
 	}
 
 	public void OverrideMood(MoodHandler.Mood mood)

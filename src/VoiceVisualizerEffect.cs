@@ -46,11 +46,9 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 				waveAge = 1f - ((this.existingTime - this.peakTime) / this.fallOffTime);
 			}
 
-			float deltaToCenter = 0f;
-
 			// Inverted parabola: intensity − ((x − centre)/(2·reach))². With intensity 0.9, reach
 			// 0.2 and centre 0.65, the bar at 0.85 gets 0.9 − 0.25 = 0.65 at full envelope.
-			deltaToCenter = targetAlpha - this.centerBarPos;
+			float deltaToCenter = targetAlpha - this.centerBarPos;
 			deltaToCenter /= this.reach * 2;
 			deltaToCenter *= deltaToCenter;
 			deltaToCenter = this.intensity - deltaToCenter;
@@ -128,7 +126,7 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 		height = this.GetComponent<RectTransform>().rect.height;
 		// minBarHeight is zeroed for the initial draw so bars start fully collapsed. It is then
 		// restored as the running baseline.
-		float temp = this.minBarHeight;
+		float savedMinBarHeight = this.minBarHeight;
 		this.minBarHeight = 0f;
 		allBars = new RectTransform[transform.childCount];
 		allBarImages = new Image[transform.childCount];
@@ -140,7 +138,7 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 			allBarImages[i] = allBars[i].GetComponent<Image>();
 			this.UpdateBar(i, 0f);
 		}
-		this.minBarHeight = temp;
+		this.minBarHeight = savedMinBarHeight;
 		currentSetup = silence;
 		cgText.DOFade(0, 0);
 	}
@@ -172,12 +170,12 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 		for (int i = 0; i < this.allBars.Length; i++)
 		{
 			// Fresh noise for each bar every frame, within ±noise/2.
-			float num = UnityEngine.Random.Range(-this.currentSetup.noise, this.currentSetup.noise) / 2f;
+			float barAlpha = UnityEngine.Random.Range(-this.currentSetup.noise, this.currentSetup.noise) / 2f;
 			foreach (Wave current in this.allWaves)
 			{
-				num += current.GetWaveInfo((float)i / (float)(this.allBars.Length - 1));
+				barAlpha += current.GetWaveInfo((float)i / (this.allBars.Length - 1));
 			}
-			this.UpdateBar(i, num);
+			this.UpdateBar(i, barAlpha);
 		}
 		// Iterates backwards so RemoveAt does not skip the next wave.
 		for (int j = this.allWaves.Count - 1; j >= 0; j--)
@@ -220,18 +218,17 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 
 	private IEnumerator AnimateFadeInCo()
 	{
-		float middle = (float)this.allBars.Length / 2f;
+		float middle = this.allBars.Length / 2f;
 		for (int i = 0; i < this.allBars.Length; i++)
 		{
 			// Peak height is tent-shaped across the row. With 10 bars the middle is 5, so bar 2
 			// peaks at 0.6 and bar 5 at 1. Bars start 0.05 s apart.
-			this.StartCoroutine(this.AnimateSingleBarCo(i, (middle - Mathf.Abs((float)i - middle)) / middle));
+			this.StartCoroutine(this.AnimateSingleBarCo(i, (middle - Mathf.Abs(i - middle)) / middle));
 			yield return new WaitForSeconds(0.05f);
 		}
-		yield return new WaitForSeconds(-0.099999994f);
+		yield return new WaitForSeconds(-0.1f);
 		this.fadedIn = true;
 		this.fadingIn = false;
-		yield break;
 	}
 
 	private IEnumerator AnimateSingleBarCo(int index, float maxAlpha)
@@ -245,30 +242,29 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 		{
 			this.UpdateBar(index, x);
 		}, maxAlpha, 0f, 0.2f);
-		yield break;
 	}
 
 	private void UpdateBar(int index, float alpha)
 	{
 		// Alpha 0 shrinks the bar by height − minBarHeight, leaving minBarHeight visible. Alpha 1
 		// gives full height, and Lerp clamps values above 1.
-		float num = Mathf.Lerp(this.height - this.minBarHeight, 0f, alpha);
-		this.allBars[index].sizeDelta = new Vector2(0f, -num);
+		float shrink = Mathf.Lerp(this.height - this.minBarHeight, 0f, alpha);
+		this.allBars[index].sizeDelta = new Vector2(0f, -shrink);
 		// The colour reaches maxColor at alpha 0.625, because 1/1.6 = 0.625.
 		this.allBarImages[index].color = Color.Lerp(this.minColor, this.maxColor, alpha * 1.6f);
 	}
 
 	private void CreateWave(WaveSetup setup)
 	{
-		float num = UnityEngine.Random.Range(0f, 1f);
+		float centerBarPos = UnityEngine.Random.Range(0f, 1f);
 		// Intensity is scaled by closeness to the middle: a centre of 0.5 gives full strength,
 		// 0.25 gives half, and the edges give 0.
-		float num2 = 1f - Mathf.Abs((num - 0.5f) * 2f);
+		float closenessToMiddle = 1f - Mathf.Abs((centerBarPos - 0.5f) * 2f);
 		Wave item = new Wave
 		{
-			intensity = UnityEngine.Random.Range(setup.minIntensity, setup.maxIntensity) * num2,
+			intensity = UnityEngine.Random.Range(setup.minIntensity, setup.maxIntensity) * closenessToMiddle,
 			reach = UnityEngine.Random.Range(setup.minReach, setup.maxReach),
-			centerBarPos = num,
+			centerBarPos = centerBarPos,
 			peakTime = UnityEngine.Random.Range(setup.minPeakTime, setup.maxPeakTime),
 			fallOffTime = UnityEngine.Random.Range(setup.minFallOffTime, setup.maxFallOffTime)
 		};
@@ -416,9 +412,7 @@ public class VoiceVisualizerEffect : MonoBehaviour, I_IncomingMessageEffect
 			else
 			{
 				_curText = _component.text.Substring(0, _component.text.Length - 1);
-				_component.DOText(_curText, 0.0075f, false).OnComplete(() =>
-				{
-				});
+				_component.DOText(_curText, 0.0075f, false);
 			}
 
 			yield return new WaitForSeconds(0.0065f);
