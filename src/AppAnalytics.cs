@@ -21,7 +21,7 @@ public static class AppAnalytics {
 	public static void OpenedMilitaryChannel () {
 		// The Hanna channel's loop manager must be a Game_Loop. Otherwise the as-cast yields null
 		// and reading Session throws.
-		int session = ((WonderSingleton<GUI_LoopFactory>.I.GetLoopManagerForChannel (Story_Holder.GetHolder (ChannelNames.IDENT_CHANNEL_HANNA)) as Game_Loop).Session);
+		int session = (WonderSingleton<GUI_LoopFactory>.I.GetLoopManagerForChannel (Story_Holder.GetHolder (ChannelNames.IDENT_CHANNEL_HANNA)) as Game_Loop).Session;
 
 		Analytics.CustomEvent (OPENEDMILITARYCHANNEL, new Dictionary<string, object> { { SESSION, session } });
 	}

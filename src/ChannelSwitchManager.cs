@@ -43,21 +43,21 @@ public class ChannelSwitchManager : IResetable
             onSwitchingStarted();
     }
 
-    public void UpdateSwitching(float _a)
+    public void UpdateSwitching(float switchState)
     {
         if (onSwitchingStateUpdated != null)
-            onSwitchingStateUpdated(_a);
+            onSwitchingStateUpdated(switchState);
         // Listeners run before the field is updated, so currentSwitchState still holds the
         // previous value during callbacks.
-        _currentSwitchState = _a;
+        _currentSwitchState = switchState;
     }
 
-    public void FinishedSwitching(float _a)
+    public void FinishedSwitching(float switchState)
     {
         _isSwitching = false;
         if (onSwitchingEnded != null)
-            onSwitchingEnded(_a);
-        _currentSwitchState = _a;
+            onSwitchingEnded(switchState);
+        _currentSwitchState = switchState;
     }
 
     float initialSwitchState;

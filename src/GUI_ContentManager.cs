@@ -101,10 +101,10 @@ public class GUI_ContentManager : MonoBehaviour, I_GUIContentManagerBasics {
             EndEncryptionArea(loopID);
         }
         GameObject tmp = Instantiate(channelPrefabs.ES_EncryptionArea.gameObject);
-        GUI_Decrypt_DecryptionArea eSELArea = tmp.GetComponent<GUI_Decrypt_DecryptionArea>();
-        eSELArea.StartNewArea(difficulty, solveCallback);
-        eSELArea.transform.SetParent(GetLoopParent(loopID), false);
-        decryptAreasByID.Add(loopID, eSELArea);
+        GUI_Decrypt_DecryptionArea encryptionArea = tmp.GetComponent<GUI_Decrypt_DecryptionArea>();
+        encryptionArea.StartNewArea(difficulty, solveCallback);
+        encryptionArea.transform.SetParent(GetLoopParent(loopID), false);
+        decryptAreasByID.Add(loopID, encryptionArea);
     }
 
     public void EndEncryptionArea(int loopID) {
@@ -140,7 +140,7 @@ public class GUI_ContentManager : MonoBehaviour, I_GUIContentManagerBasics {
     }
 
     public virtual void AddNewDecision(int loopID, Text_Localized[] decisions, Action<int> decisionAction, bool addButton, float time = 0) {
-        IClickable decision = AddDecisionIntern(loopID, decisions, decisionAction, time);
+        AddDecisionIntern(loopID, decisions, decisionAction, time);
     }
 
     /// <summary>

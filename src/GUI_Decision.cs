@@ -44,7 +44,6 @@ public class GUI_Decision : MonoBehaviour, IClickable {
             yield return null;
             _t += Time.deltaTime;
         }
-        _t = time;
         if (decisionAction != null) Click_Decision(allButtons.Count);
     }
 
@@ -67,9 +66,9 @@ public class GUI_Decision : MonoBehaviour, IClickable {
     /// Maps a clicked button object to its index. A button not in this row is ignored.
     /// </summary>
     public void Click_Decision(GameObject clickedButton) {
-        GUI_Decision_Button betterClickedButton = clickedButton.GetComponent<GUI_Decision_Button>();
+        GUI_Decision_Button clickedDecisionButton = clickedButton.GetComponent<GUI_Decision_Button>();
         for (int i = 0; i < allButtons.Count; i++) {
-            if (allButtons[i] == betterClickedButton) {
+            if (allButtons[i] == clickedDecisionButton) {
                 Click_Decision(i);
                 break;
             }

@@ -75,25 +75,25 @@ public class GUI_LoopFactory : WonderSingleton<GUI_LoopFactory> {
             return loopsByIdentifier[channel.identifier];
         }
 
-        GameObject ngo1 = new GameObject("LOOP for: " + channel.identifier);
+        GameObject loopObject = new GameObject("LOOP for: " + channel.identifier);
         switch (channel.identifier) {
-            case "channel_1":
-                Game_Loop newLoop = ngo1.AddComponent<Game_Loop>();
+            case ChannelNames.IDENT_CHANNEL_HANNA:
+                Game_Loop newLoop = loopObject.AddComponent<Game_Loop>();
                 GUI_ContentManager cmForNewLoop = CreateNewContentManager(channel.identifier);
                 Game_Ambients cAmbient = new Game_Ambients(channel, HeartMonitorManager.I, coordinates);
                 newLoop.Init(channel, cmForNewLoop, new Game_Commands(Game_ItemHolder.I, channel, cmForNewLoop, false), cAmbient);
                 loopsByIdentifier.Add(channel.identifier, newLoop);
                 return newLoop;
-            case "channel_2":
+            case ChannelNames.IDENT_CHANNEL_MILITARY:
                 es_LocationScrollerController.Init(channel.identifier);
                 // This channel reuses the scene's military loop, and the location scroller serves
                 // as its content target.
                 militaryLoop.Init(channel, new Game_Commands(Game_ItemHolder.I, channel, es_LocationScrollerController, false));
-                Destroy(ngo1);
+                Destroy(loopObject);
                 loopsByIdentifier.Add(channel.identifier, militaryLoop);
                 return militaryLoop;
             default:
-                Destroy(ngo1);
+                Destroy(loopObject);
                 return null;
         }
     }
@@ -117,7 +117,7 @@ public class GUI_LoopFactory : WonderSingleton<GUI_LoopFactory> {
 
         // With ES, channel_1 goes to contentArea and every other channel to contentAreaMilitary.
         // Without ES, all channels share contentParent.
-        Transform parentForContent = TempUseES ? (channelIdentifier == "channel_1" ? contentArea : contentAreaMilitary) : contentParent;
+        Transform parentForContent = TempUseES ? (channelIdentifier == ChannelNames.IDENT_CHANNEL_HANNA ? contentArea : contentAreaMilitary) : contentParent;
 
         contentManager.Init(parentForContent, channelIdentifier);
         contentManager.name = channelIdentifier + "_ContentManager";

@@ -85,21 +85,21 @@ public class Game_Commands {
 
         List<string> commandBits = PrepareCommand(command, ref currentCheckedCommand);
 
-        string channelCopy = commandBits.Dequeue();
-        if (channelCopy.Equals(end)) {
+        string commandType = commandBits.Dequeue();
+        if (commandType.Equals(end)) {
             LogResolveSuccess("Breaking loop.");
             // "end" in "channel_1" ends the whole story. In any other channel it only stops the
             // current loop.
-            if (channel.identifier.Equals("channel_1"))
+            if (channel.identifier.Equals(ChannelNames.IDENT_CHANNEL_HANNA))
                 return Reactions.storyEnded;
 
             return Reactions.breakLoop;
         }
 
-        if (channelCopy.Equals(copy)) return ResolveCopy_Node(commandBits, node);
-        else if (channelCopy.Equals(downtime)) return Reactions.downtime;
-        else if (channelCopy.Equals(paywall)) return Reactions.paywall;
-        else if (channelCopy.Equals(quickTimeDecision)) return ResolveQuicktimeDecision(commandBits, node);
+        if (commandType.Equals(copy)) return ResolveCopy_Node(commandBits, node);
+        else if (commandType.Equals(downtime)) return Reactions.downtime;
+        else if (commandType.Equals(paywall)) return Reactions.paywall;
+        else if (commandType.Equals(quickTimeDecision)) return ResolveQuicktimeDecision(commandBits, node);
 
 		if (logicOnly)
 			return Resolve(command, loopID);
@@ -146,7 +146,7 @@ public class Game_Commands {
             if (commandBits.Count == 0)
                 LogResolveError("The location for command switch channel is missing");
             else
-                return (commandBits[0] == "channel_1") ? Reactions.switchToChannel_1 : Reactions.switchToChannel_2;
+                return (commandBits[0] == ChannelNames.IDENT_CHANNEL_HANNA) ? Reactions.switchToChannel_1 : Reactions.switchToChannel_2;
         }
 
         LogResolveError("Game: Cant read " + commandType + " for " + currentCheckedCommand);

@@ -298,7 +298,7 @@ public class Savegame
         foreach (var item in notLoadedSaves)
         {
             // "channel_1" counts as pending even when its list is empty.
-            if (item.Key == "channel_1")
+            if (item.Key == ChannelNames.IDENT_CHANNEL_HANNA)
             {
                 return true;
             }

@@ -40,7 +40,7 @@ public class Story_TreeAnalyzer {
 
 	Story_Node nextNode;
 	Story_Edge newEdge;
-	Game_Commands.Reactions _r;
+	Game_Commands.Reactions reaction;
 	public Story_TreeAnalyzer () {}
 
 	List<Story_Edge> nextEdges;
@@ -59,25 +59,25 @@ public class Story_TreeAnalyzer {
 
 		else { // START WITH NODE
 			// Get the start node.
-			Story_Node START = null;
+			Story_Node startNode = null;
 			if (entryPoint == string.Empty) {
-				START = story.GetFirstNode ();
+				startNode = story.GetFirstNode ();
 			}
 			else {
-				START = story.GetNodeByIdentifier (entryPoint);
+				startNode = story.GetNodeByIdentifier (entryPoint);
 			}
 
-			Story_Edge ee = null;
+			Story_Edge startEdge = null;
 			// The start node is interpreted first. If it yields an edge, the walk starts from that
 			// edge; otherwise it starts from the node itself.
-			Game_NodeInterpreter.Interpret (START, commands, null, -1, out ee);
-			if (ee != null) {
-				_retVal = AnalyzeEdge (ee);
+			Game_NodeInterpreter.Interpret (startNode, commands, null, -1, out startEdge);
+			if (startEdge != null) {
+				_retVal = AnalyzeEdge (startEdge);
 			}
 
 			else {
 				_retVal = new LineHolder (null);
-				_retVal.nextNode = AnalyzeNode (START);
+				_retVal.nextNode = AnalyzeNode (startNode);
 			}
 		}
 		// Snapshots are cleared only once the whole walk has finished.
@@ -93,20 +93,20 @@ public class Story_TreeAnalyzer {
 		// branches have been walked.
 		int snapShot = itemHolder.SnapshotItems ();
 		Node newNode = new Node (_node);
-		_r = commands.Resolve (_node.command, _node, -1);
+		reaction = commands.Resolve (_node.command, _node, -1);
 
 		// CONTROLE DOWNTIME.
-		if (_r == Game_Commands.Reactions.downtime) {
+		if (reaction == Game_Commands.Reactions.downtime) {
 			newNode.downtime = true;
 			// Downtime is folded into breakLoop, so such a node is counted as an ending and null
 			// is returned instead of a Node.
-			_r = Game_Commands.Reactions.breakLoop;
+			reaction = Game_Commands.Reactions.breakLoop;
 		}
 		else {
 			newNode.downtime = false;
 		}
 		
-		if (_r == Game_Commands.Reactions.breakLoop || _r == Game_Commands.Reactions.storyEnded) { // DID
+		if (reaction == Game_Commands.Reactions.breakLoop || reaction == Game_Commands.Reactions.storyEnded) { // DID
 			ends++;
 			return null; // stop here in this case.
 		}
@@ -144,9 +144,9 @@ public class Story_TreeAnalyzer {
 
 			nextNode = story.GetNodeByIdentifier (edge.nextNodeIdentifier);
 
-			_r = commands.Resolve (nextNode.command, nextNode, -1);
+			reaction = commands.Resolve (nextNode.command, nextNode, -1);
 
-			if (_r == Game_Commands.Reactions.downtime) {
+			if (reaction == Game_Commands.Reactions.downtime) {
 				break;
 			}
 
